@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 /// <summary>
-/// Handles road taps that launch carts, refills the four loading bars and applies the fire and
-/// freeze power-ups. Trains, fill bars and loader hands 1 to 4 pair with the roads RoadH1, RoadH2,
+/// Handles road taps that launch carts, refills the four loading bars and applies the fire,
+/// freeze and bomb power-ups. Trains, fill bars and loader hands 1 to 4 pair with the roads RoadH1, RoadH2,
 /// RoadV1 and RoadV2 in that order.
 /// </summary>
 public class EnemySpawnScript : MonoBehaviour
@@ -356,8 +356,9 @@ public class EnemySpawnScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Spends one freeze charge when any are left. This method only sets checkSlow, which
-    /// HelpScript reads. On level 2 the call also advances the power-up tutorial.
+    /// Spends one freeze charge when any are left and sets checkSlow, which HelpScript and the
+    /// enemies read, until SlowMotionFalse clears it 5 s later. On level 2 the call also advances
+    /// the power-up tutorial.
     /// </summary>
     public void SlowMotionTrue()
     {
@@ -370,6 +371,31 @@ public class EnemySpawnScript : MonoBehaviour
             }
             UnlockPowerups();
             checkSlow = true;
+            Invoke("SlowMotionFalse", 5f);
+        }
+    }
+
+    void SlowMotionFalse()
+    {
+        checkSlow = false;
+    }
+
+    /// <summary>
+    /// Spends one bomb charge when any are left and kills every enemy on the field as a cart does.
+    /// It is also the bomb step of the level 2 tutorial.
+    /// </summary>
+    public void Bomb()
+    {
+        if (PlayerPrefs.GetInt("bomb") > 0)
+        {
+            PlayerPrefs.SetInt("bomb", PlayerPrefs.GetInt("bomb") - 1);
+            UnlockPowerups();
+            foreach (GameObject enemy in GameObject.FindGameObjectsWithTag("enemy"))
+            {
+                enemy.GetComponent<EnemyMovementScript>().Kill();
+            }
+            GameManager.gameManager_ref.bomb.Play();
+            HelpScript.helpScript_ref.checkPowerUp = true;
         }
     }
 
