@@ -23,7 +23,7 @@ namespace UnityEngine
         }
     }
 
-    public record struct Quaternion(float x, float y, float z, float w);
+    public struct Quaternion { }
     public record struct Ray(Vector3 origin, Vector3 direction);
     public struct RaycastHit { public Transform transform; }
     public class HeaderAttribute : System.Attribute { public HeaderAttribute(string header) { } }
@@ -274,7 +274,7 @@ namespace UnityEngine
         internal static double time;
         internal static string sceneToLoad;
 
-        internal static IEnumerable<T> Active<T>() where T : Component => components.OfType<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
+        internal static List<T> Active<T>() where T : Component => components.OfType<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
 
         internal static void Wake(List<Component> made)
         {
@@ -346,7 +346,7 @@ namespace UnityEngine
         /// <summary>OnTriggerEnter on the behaviours of both colliders when they start to overlap.</summary>
         static void Triggers()
         {
-            List<Collider> colliders = Active<Collider>().ToList();
+            List<Collider> colliders = Active<Collider>();
             HashSet<(Collider, Collider)> now = new();
             for (int i = 0; i < colliders.Count; i++)
             {

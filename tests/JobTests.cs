@@ -358,10 +358,6 @@ public class JobTests
         scene.spawner.Bomb();
         Assert.Equal("ResultScene", Wait(1.1f));
         Assert.Equal(1, PlayerPrefs.GetInt("result"));
-
-        Play(1, setup: s => GameObject.FindWithTag("goodman").GetComponent<Health>().health = 0);
-        Assert.Equal("ResultScene", Wait(4.1f));
-        Assert.Equal(0, PlayerPrefs.GetInt("result"));
     }
 
     [Fact]
@@ -377,8 +373,14 @@ public class JobTests
         scene.spawner.Bomb();
         Assert.Equal("ResultScene", Wait(4.1f));
         Assert.Equal(1, PlayerPrefs.GetInt("result"));
+    }
 
-        Play(2, setup: s => GameObject.FindWithTag("goodman").GetComponent<Health>().health = 0);
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void ADeadTargetFailsATutorial(int level)
+    {
+        Play(level, setup: s => GameObject.FindWithTag("goodman").GetComponent<Health>().health = 0);
         Assert.Equal("ResultScene", Wait(4.1f));
         Assert.Equal(0, PlayerPrefs.GetInt("result"));
     }

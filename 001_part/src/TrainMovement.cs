@@ -21,6 +21,7 @@ public class TrainMovement : MonoBehaviour
 	{
 		if (checkTrainPos)
 		{
+			// A new run clears the last crash.
 			checkCrash = false;
 			transform.position = Vector3.MoveTowards(transform.position, target.position, speed * Time.deltaTime);
 			if (transform.position == target.position)
