@@ -144,11 +144,11 @@ public class JobTests
         Assert.True(Fire(scene.trains[0]).GetComponent<AudioSource>().enabled);
         Wait(6.92f);
         Assert.False(scene.spawner.fireTrue);
+        Assert.False(Fire(scene.trains[2]).activeSelf);
+        Assert.True(Fire(scene.trains[0]).activeSelf);
+        Wait(0.1f);
         Assert.False(Fire(scene.trains[0]).activeSelf);
         Assert.False(Fire(scene.trains[0]).GetComponent<AudioSource>().enabled);
-        Assert.True(Fire(scene.trains[2]).activeSelf);
-        Wait(0.1f);
-        Assert.False(Fire(scene.trains[2]).activeSelf);
     }
 
     [Fact]

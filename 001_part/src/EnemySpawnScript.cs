@@ -36,6 +36,7 @@ public class EnemySpawnScript : MonoBehaviour
     public bool checkSlow;
 
     Transform fireObj1, fireObj2, fireObj3, fireObj4;
+    System.Collections.Generic.Queue<Transform> litFires = new System.Collections.Generic.Queue<Transform>();
 
     public GameObject loaderHand1, loaderHand2, loaderHand3, loaderHand4, loaderText;
     public Text bombCountText, freezeCountText, fireCountText;
@@ -107,6 +108,7 @@ public class EnemySpawnScript : MonoBehaviour
                     {
                         checkTut = true;
                         fireObj1.gameObject.SetActive(true);
+                        litFires.Enqueue(fireObj1);
                         // A "music" value of 0 means sound is on, as in GameManager. Otherwise the
                         // fire audio stays disabled.
                         if (PlayerPrefs.GetInt("music") == 0)
@@ -138,6 +140,7 @@ public class EnemySpawnScript : MonoBehaviour
                     {
                         checkTut = true;
                         fireObj2.gameObject.SetActive(true);
+                        litFires.Enqueue(fireObj2);
                         if (PlayerPrefs.GetInt("music") == 0)
                         {
                             fireObj2.gameObject.GetComponent<AudioSource>().enabled = true;
@@ -166,6 +169,7 @@ public class EnemySpawnScript : MonoBehaviour
                     {
                         checkTut = true;
                         fireObj3.gameObject.SetActive(true);
+                        litFires.Enqueue(fireObj3);
                         if (PlayerPrefs.GetInt("music") == 0)
                         {
                             fireObj3.gameObject.GetComponent<AudioSource>().enabled = true;
@@ -194,6 +198,7 @@ public class EnemySpawnScript : MonoBehaviour
                     {
                         checkTut = true;
                         fireObj4.gameObject.SetActive(true);
+                        litFires.Enqueue(fireObj4);
                         if (PlayerPrefs.GetInt("music") == 0)
                         {
                             fireObj4.gameObject.GetComponent<AudioSource>().enabled = true;
@@ -315,13 +320,13 @@ public class EnemySpawnScript : MonoBehaviour
         }
     }
     /// <summary>
-    /// Checks the fire objects in order 1 to 4 and switches off only the first active one on each
-    /// call.
+    /// Switches off only the fire lit longest ago on each call, so each one burns its 7 s.
     /// </summary>
     void FireFalse()
     {
         fireTrue = false;
-        if (fireObj1.gameObject.activeSelf == true)
+        Transform oldest = litFires.Dequeue();
+        if (oldest == fireObj1)
         {
             fireObj1.gameObject.SetActive(false);
             if (PlayerPrefs.GetInt("music") == 0)
@@ -329,7 +334,7 @@ public class EnemySpawnScript : MonoBehaviour
                 fireObj1.gameObject.GetComponent<AudioSource>().enabled = false;
             }
         }
-        else if (fireObj2.gameObject.activeSelf == true)
+        else if (oldest == fireObj2)
         {
             fireObj2.gameObject.SetActive(false);
             if (PlayerPrefs.GetInt("music") == 0)
@@ -337,7 +342,7 @@ public class EnemySpawnScript : MonoBehaviour
                 fireObj2.gameObject.GetComponent<AudioSource>().enabled = false;
             }
         }
-        else if (fireObj3.gameObject.activeSelf == true)
+        else if (oldest == fireObj3)
         {
             fireObj3.gameObject.SetActive(false);
             if (PlayerPrefs.GetInt("music") == 0)
@@ -345,7 +350,7 @@ public class EnemySpawnScript : MonoBehaviour
                 fireObj3.gameObject.GetComponent<AudioSource>().enabled = false;
             }
         }
-        else if (fireObj4.gameObject.activeSelf == true)
+        else if (oldest == fireObj4)
         {
             fireObj4.gameObject.SetActive(false);
             if (PlayerPrefs.GetInt("music") == 0)

@@ -90,7 +90,7 @@ public class GameManager : MonoBehaviour
 			float seconds = time % 60;//Use the remainder for the seconds.
 
 			string curTime = Mathf.Floor(minutes).ToString("00") + ":"
-				+ Mathf.RoundToInt(seconds).ToString("00");
+				+ Mathf.Floor(seconds).ToString("00");
 
 			timer.text = curTime;
 

@@ -23,7 +23,7 @@ public class MakeBall : MonoBehaviour
         }
         else if(PlayerPrefs.GetInt("levelNo")>4 && PlayerPrefs.GetInt("levelNo") <= 9)
         {
-            spawnTime = 1.7f;
+            spawnTime = 1.4f;
         }
         else if (PlayerPrefs.GetInt("levelNo") > 4 && PlayerPrefs.GetInt("levelNo") <= 9)
         {
