@@ -40,7 +40,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Floor(float f) => System.MathF.Floor(f);
-        public static int RoundToInt(float f) => (int)System.MathF.Round(f);
     }
 
     public static class Random
