@@ -8,8 +8,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of shared/JOBS.md, then the rules they rest on: the scene as the example builds
-/// it, driven by the stand-in's frames and clicks.
+/// One test for each thing the game offers a player, then the rules those rest on: the scene as
+/// the example builds it, driven by the stand-in's frames and clicks.
 /// </summary>
 public class JobTests
 {
